@@ -20,6 +20,15 @@ public class Settings
     }
 }
 
+public enum Setting
+{
+    ShowParticles,
+    ShowTrails,
+    ShowInstructions,
+    ForceFps,
+    Fps
+}
+
 public class SettingsManager : MonoBehaviour
 {
     public static SettingsManager instance;
