@@ -63,7 +63,7 @@ namespace UnityEngine
 
     public class Gradient
     {
-        public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0) };
+        public GradientColorKey[] colorKeys { get; set; }
 
         public Color Evaluate(float time)
         {
