@@ -209,6 +209,7 @@ public class LevelTests
         Assert.Equal(before, PlayerPrefs.GetString("save-1"));
         Assert.Equal("Map", SceneManager.GetActiveScene().name);
 
+        SaveLoadSystem.instance.Save(0, new Save(true, new bool[3], new[] { 0, 0 }));
         Play("level", "40 right", "esc", "1");
         Assert.True(Level.pauseScreen.activeSelf);
         var position = Position;
@@ -222,6 +223,7 @@ public class LevelTests
         Play("esc", "menu");
         Assert.Equal(new[] { 2, 1 }, Saved.checkpoint);
         Assert.Equal(new[] { true, false, false }, Saved.coinsCollected);
+        Assert.True(Saved.completed);
         Assert.True(PlayerMovement.Instance == null);
     }
 

@@ -65,7 +65,7 @@ public class LevelLoader : MonoBehaviour
                 new []{0,0},
                 true)
             : saveCheckpoint
-                ? new Save(false,
+                ? new Save(previousSave.completed,
                     new[]
                     {
                         collectables[0].GetComponent<Collectable>().collected,
