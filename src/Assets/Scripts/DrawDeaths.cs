@@ -10,12 +10,12 @@ public class DrawDeaths : MonoBehaviour
     private class DeathPosition
     {
         public Vector3Int position;
-        public float currentIndex;
+        public float count;
 
-        public DeathPosition(Vector3Int position, float currentIndex)
+        public DeathPosition(Vector3Int position, float count)
         {
             this.position = position;
-            this.currentIndex = currentIndex;
+            this.count = count;
         }
     }
 
@@ -32,39 +32,38 @@ public class DrawDeaths : MonoBehaviour
     public void Draw()
     {
         var deathPositions = PlayerMovement.Instance.deathPositions.ToArray();
-        var homies = new List<Vector2Int>();
-        var endHomies = new List<DeathPosition>();
+        var roundedPositions = new List<Vector2Int>();
+        var uniquePositions = new List<DeathPosition>();
         
         foreach (var pos in deathPositions)
         {
-            homies.Add(new Vector2Int(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.y)));
+            roundedPositions.Add(new Vector2Int(Mathf.RoundToInt(pos.x), Mathf.RoundToInt(pos.y)));
         }
 
-        foreach (var homie in homies)
+        foreach (var roundedPosition in roundedPositions)
         {
             var isInList = false;
-            var intencity = 1f;
-            var position = new Vector3Int(homie.x, homie.y, 0);
+            var position = new Vector3Int(roundedPosition.x, roundedPosition.y, 0);
             
-            foreach (var endHomie in endHomies)
+            foreach (var uniquePosition in uniquePositions)
             {
                 
-                if (endHomie.position == position)
+                if (uniquePosition.position == position)
                 {
-                    endHomie.currentIndex++;
+                    uniquePosition.count++;
                     isInList = true;
                 }
             }
             
             if(!isInList)
-                endHomies.Add(new DeathPosition(position, intencity));
+                uniquePositions.Add(new DeathPosition(position, 1f));
         }
         
-        foreach (var endHomie in endHomies)
+        foreach (var uniquePosition in uniquePositions)
         {
-            tilemap.SetTile(endHomie.position, whiteTile);
-            tilemap.SetTileFlags(endHomie.position, TileFlags.None);
-            tilemap.SetColor(endHomie.position, gradient.Evaluate(endHomie.currentIndex / deathPositions.Length));
+            tilemap.SetTile(uniquePosition.position, whiteTile);
+            tilemap.SetTileFlags(uniquePosition.position, TileFlags.None);
+            tilemap.SetColor(uniquePosition.position, gradient.Evaluate(uniquePosition.count / deathPositions.Length));
         }
     }
 }
