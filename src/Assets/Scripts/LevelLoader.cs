@@ -85,9 +85,9 @@ public class LevelLoader : MonoBehaviour
                     new [] {0, 0},
                     previousSave.hiddenCompleted);
         }
-        catch (System.IndexOutOfRangeException e)
+        catch (System.IndexOutOfRangeException)
         {
-             var save = altExit
+            return altExit
             ? new Save(true,
                 new bool[3],
                 new []{0,0},
@@ -101,7 +101,6 @@ public class LevelLoader : MonoBehaviour
                     new bool[3],
                     new []{0,0},
                     false);
-        return save;
         }
         
     }
