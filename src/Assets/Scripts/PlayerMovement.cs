@@ -318,10 +318,10 @@ public class PlayerMovement : MonoBehaviour
                 {
                     Particles.instance.PlayParticle(ParticleType.Dasher, transform.position);
                     
-                    var dasher1 = col.gameObject.GetComponent<Dashers>();
-                    if (dasher1 != null)
+                    var dashers = col.gameObject.GetComponent<Dashers>();
+                    if (dashers != null)
                     {
-                        _dashSpeed = dasher1.speed;
+                        _dashSpeed = dashers.speed;
                     }
                 }
                     
